@@ -122,13 +122,13 @@ namespace Jalrinor.Net
         }
 
         /// <summary>
-        /// Children are resumed only when this group's own state is Paused; Pause never sets that
-        /// state, so a maintainer changing the state rules must keep both in step.
+        /// Children are resumed only when this group's own state is Paused, as Pause leaves it.
         /// </summary>
         public void Continue()
         {
             if (CurrentState == State.Paused)
             {
+                CurrentState = State.Downloading;
                 for (int i = 0; i < downloaders.Count; i++)
                 {
                     downloaders[i].Continue();
@@ -172,6 +172,7 @@ namespace Jalrinor.Net
         {
             if (CurrentState == State.Downloading)
             {
+                CurrentState = State.Paused;
                 for (int i = 0; i < downloaders.Count; i++)
                 {
                     downloaders[i].Pause();

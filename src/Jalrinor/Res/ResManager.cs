@@ -177,7 +177,7 @@ namespace Jalrinor.Res
 
             public override void Load<T>(Action<T> onLoaded)
             {
-				AssetBundleLoader.Instance.LoadByName<T>(objName,delegate (AssetBundleEvent assetBundleEvent, AssetBundleData assetBundleData) {
+				AssetBundleLoader.Instance.LoadByName<T>(assetBundleName,delegate (AssetBundleEvent assetBundleEvent, AssetBundleData assetBundleData) {
 					if(assetBundleData != null){
 						var obj = assetBundleData.assetBundle.Load(objName);
 						if(obj != null && obj is GameObject){
