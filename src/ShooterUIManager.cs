@@ -1,4 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
+using com.veltevia.gameserver.shooter;
+using Jalrinor;
+using Jalrinor.Cs;
 
 /// <summary>
 /// A screen of the menu, with the messages it was opened with.
@@ -45,8 +50,58 @@ public class ShooterUIManager {
 
     private static UIState NewState(string name) {
         switch(name) {
+            case "STATE_NET":
+                return new NetState();
+            case "STATE_SHOP":
+            case "STATE_PVP_SHOP":
+                return new ShopState();
             default:
                 return new UIState();
         }
+    }
+}
+
+/// <summary>
+/// Waits on a server request (messages[0]) and is not available while it is out; on the answer it
+/// leaves the stack and hands the response to messages[1].
+/// </summary>
+public class NetState : UIState, ITask {
+    public override void Enter() {
+        IsAvailable = false;
+        SingletonScript<Handler>.Instance.Submit(this);
+    }
+
+    public bool Run() {
+        Task<ShooterResponse> request = (Task<ShooterResponse>)messages[0];
+        if(!request.IsCompleted)
+            return false;
+        IsAvailable = true;
+        ShooterUIManager.Instance.states.Remove(this);
+        ((Action<ShooterResponse>)messages[1])(request.Result);
+        return true;
+    }
+}
+
+/// <summary>
+/// The shop, opened on a tab; "pvppanel" is shown in the PvP shop only.
+/// </summary>
+public class ShopState : UIState {
+    public enum ShopTab {
+        Assaults,
+        Snipers,
+        Chests,
+        Packages
+    }
+
+    public ShopTab tab;
+
+    public static void ShowChest(ShopTab tab) {
+        ShooterUIManager.Instance.Next("STATE_SHOP", tab);
+    }
+
+    public override void Enter() {
+        if(messages.Length > 0)
+            tab = (ShopTab)messages[0];
+        GameObjectPool.Instance.Find("pvppanel").SetActive(name == "STATE_PVP_SHOP");
     }
 }

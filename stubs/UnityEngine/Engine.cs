@@ -249,4 +249,19 @@ namespace UnityEngine
             return child == null ? null : child.gameObject;
         }
     }
+
+    /// <summary>
+    /// The device keyboard: the text typed is the next line on standard input.
+    /// </summary>
+    public class TouchScreenKeyboard
+    {
+        public string text { get; private set; }
+
+        public bool done { get; private set; }
+
+        public static TouchScreenKeyboard Open(string text)
+        {
+            return new TouchScreenKeyboard { text = Console.ReadLine() ?? text, done = true };
+        }
+    }
 }
