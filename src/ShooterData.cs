@@ -3,7 +3,7 @@ using Jalrinor.Excel;
 
 /// <summary>
 /// The player's data; a new player starts with full energy, 500 cash ("item01") and 1000 gold
-/// ("item02").
+/// ("item02"), and owns the first two of three weapons.
 /// </summary>
 public class ShooterData {
     private static ShooterData instance;
@@ -11,6 +11,11 @@ public class ShooterData {
         new ItemInfo { ID = "energy", count = 5, count_limit = 5 },
         new ItemInfo { ID = "item01", count = 500 },
         new ItemInfo { ID = "item02", count = 1000 }
+    };
+    public List<WeaponInfo> weapons = new List<WeaponInfo> {
+        new WeaponInfo { ID = "weapon01", isOwned = true },
+        new WeaponInfo { ID = "weapon02", isOwned = true },
+        new WeaponInfo { ID = "weapon03" }
     };
     public int missionGroups = 3;
 
@@ -34,6 +39,13 @@ public class ShooterData {
         if(!items.Contains(item))
             items.Add(item);
         item.count += count;
+    }
+
+    /// <summary>
+    /// The first weapon the player does not own.
+    /// </summary>
+    public WeaponInfo GetSpecialSaleWeapon() {
+        return weapons.Find(weapon => !weapon.isOwned);
     }
 
     public class ItemInfoEvent {

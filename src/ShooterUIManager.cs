@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using com.veltevia.gameserver.shooter;
 using Jalrinor;
 using Jalrinor.Cs;
+using Jalrinor.Excel;
 
 /// <summary>
 /// A screen of the menu, with the messages it was opened with.
@@ -55,6 +56,8 @@ public class ShooterUIManager {
             case "STATE_SHOP":
             case "STATE_PVP_SHOP":
                 return new ShopState();
+            case "STATE_WEAPON":
+                return new WeaponState();
             default:
                 return new UIState();
         }
@@ -103,5 +106,15 @@ public class ShopState : UIState {
         if(messages.Length > 0)
             tab = (ShopTab)messages[0];
         GameObjectPool.Instance.Find("pvppanel").SetActive(name == "STATE_PVP_SHOP");
+    }
+}
+
+/// <summary>
+/// The weapon screen, on the weapon in messages[0] or on the equipped one.
+/// </summary>
+public class WeaponState : UIState {
+    public override void Enter() {
+        WeaponInfo weapon = messages.Length > 0 ? messages[0] as WeaponInfo : null;
+        GameObjectPool.Instance.FindComponent<WeaponGoList>("_UI").Reset(weapon ?? GameContext.Instance.weapon);
     }
 }

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using Jalrinor;
 using Jalrinor.Cs;
+using Jalrinor.Excel;
 using Jalrinor.Scenes;
 using UnityEngine;
 
@@ -61,5 +63,60 @@ public class NameInputTask : ITask {
             return false;
         label.text = keyboard.text;
         return true;
+    }
+}
+
+/// <summary>
+/// Moves the weapon screen one weapon on or back.
+/// </summary>
+public class UIWeaponGoNext : ITask {
+    private readonly bool next;
+
+    public UIWeaponGoNext(bool next) {
+        this.next = next;
+    }
+
+    public bool Run() {
+        WeaponGoList go = GameObjectPool.Instance.FindComponent<WeaponGoList>("_UI");
+        go.Show(Mathf.Clamp(go.currentIndex + (next ? 1 : -1), 0, go.gameObjects.Count - 1));
+        return true;
+    }
+}
+
+/// <summary>
+/// Equips the next weapon the player owns.
+/// </summary>
+public class UIWeaponSwap : ITask {
+    public bool Run() {
+        List<WeaponInfo> owned = ShooterData.Instance.weapons.FindAll(weapon => weapon.isOwned);
+        GameContext.Instance.weapon = owned[(owned.IndexOf(GameContext.Instance.weapon) + 1) % owned.Count];
+        return true;
+    }
+}
+
+/// <summary>
+/// Moves target to dest's position and rotation over the given seconds, frame by frame.
+/// </summary>
+public class GotoTask : ITask {
+    private readonly Transform target, dest;
+    private readonly float seconds;
+    private readonly Vector3 startPosition;
+    private readonly Quaternion startRotation;
+    private float passed;
+
+    public GotoTask(Transform target, Transform dest, float seconds) {
+        this.target = target;
+        this.dest = dest;
+        this.seconds = seconds;
+        startPosition = target.position;
+        startRotation = target.rotation;
+    }
+
+    public bool Run() {
+        passed += Time.deltaTime;
+        float t = Mathf.Clamp01(passed / seconds);
+        target.position = Vector3.Lerp(startPosition, dest.position, t);
+        target.rotation = Quaternion.Lerp(startRotation, dest.rotation, t);
+        return t >= 1f;
     }
 }

@@ -21,4 +21,22 @@ public class GameRulesTests : SceneTest
         Frames(0.1f);
         Assert.Equal("STATE_PVP", stateInAction);
     }
+
+    [Fact]
+    public void AnUpgradeIsAssembledAfterItsOwnTimeOneAtATime()
+    {
+        var weapon = ShooterData.Instance.weapons[0];
+        var assembler = WeaponAssembler.Instance;
+        assembler.UpdateWeapon(weapon, "PART_ATT");
+        assembler.DeliveryNow();
+        Frames(30);
+        assembler.UpdateWeapon(weapon, "PART_CRI");
+        assembler.UpdateWeapon(weapon, "PART_ACC");
+        Frames(35);
+        Assert.Equal(new[] { 2, 1, 1 }, new[] { weapon.levels["PART_ATT"], weapon.levels["PART_CRI"], weapon.levels["PART_ACC"] });
+
+        Frames(30);
+        Assert.Equal(2, weapon.levels["PART_CRI"]);
+        Assert.Equal(1000 - 2 * WeaponAssembler.UPGRADE_GOLD, ShooterData.Instance.GetItemInfo("item02").count);
+    }
 }
