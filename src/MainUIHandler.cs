@@ -176,7 +176,7 @@ public class MainUIHandler : ShooterUIHandler {
                 // dialog is confirmed, not when it opens.
                 case "pvp_rename":
                     object[] objArray1 = { (new TipsDialog.Message(string.Empty, string.Empty, string.Empty, string.Empty, () => {
-                        UILabel nameText = GameObjectPool.Instance.FindComponent<UILabel>("pvp_name_txt105");
+                        UILabel nameText = GameObjectPool.Instance.FindComponent<UILabel>("pvp_name_txt104");
                         if(ShooterData.Instance.GetItemInfo("item01").count >= 500) {
                             // A null label skips both length checks and then fails at
                             // nameText.text; the catch does not cover it, since the callback runs
