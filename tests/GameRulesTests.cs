@@ -14,11 +14,11 @@ public class GameRulesTests : SceneTest
         string stateInAction = null;
         manager.Next("STATE_NET", answer.Task, new Action<ShooterResponse>(r => stateInAction = manager.currentState.name));
         manager.Next("STATE_LEVEL");
-        Frames(0.1f);
+        Host.Frames(0.1f);
         Assert.Equal("STATE_NET", manager.currentState.name);
 
         answer.SetResult(new ShooterResponse());
-        Frames(0.1f);
+        Host.Frames(0.1f);
         Assert.Equal("STATE_PVP", stateInAction);
     }
 
@@ -29,13 +29,13 @@ public class GameRulesTests : SceneTest
         var assembler = WeaponAssembler.Instance;
         assembler.UpdateWeapon(weapon, "PART_ATT");
         assembler.DeliveryNow();
-        Frames(30);
+        Host.Frames(30);
         assembler.UpdateWeapon(weapon, "PART_CRI");
         assembler.UpdateWeapon(weapon, "PART_ACC");
-        Frames(35);
+        Host.Frames(35);
         Assert.Equal(new[] { 2, 1, 1 }, new[] { weapon.levels["PART_ATT"], weapon.levels["PART_CRI"], weapon.levels["PART_ACC"] });
 
-        Frames(30);
+        Host.Frames(30);
         Assert.Equal(2, weapon.levels["PART_CRI"]);
         Assert.Equal(1000 - 2 * WeaponAssembler.UPGRADE_GOLD, ShooterData.Instance.GetItemInfo("item02").count);
     }

@@ -142,7 +142,7 @@ public class LibraryTests : SceneTest
     {
         var listener = new Listener();
         SceneManager.Instance.LoadLevelAsync("Level2", new GameObject().AddComponent<MeshMerger>(), listener);
-        Frames(0.2f);
+        Host.Frames(0.2f);
 
         Assert.Equal("start", listener.calls.First());
         Assert.Contains("progress 0.75", listener.calls);

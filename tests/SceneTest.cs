@@ -22,12 +22,4 @@ public abstract class SceneTest
             field.SetValue(null, null);
         }
     }
-
-    protected static void Frames(float seconds)
-    {
-        for (int i = 0; i < seconds * 30; i++)
-        {
-            Engine.Update(1f / 30);
-        }
-    }
 }

@@ -10,14 +10,14 @@ public class StartTests : SceneTest
     {
         ShooterSceneParam.GetSceneParam<MainSceneParam>("ShooterMain").uiStateName = "STATE_PVP";
         new GameObject("Main").AddComponent<MainUIStateChanger>();
-        Frames(0.1f);
+        Host.Frames(0.1f);
         var manager = ShooterUIManager.Instance;
         Assert.Equal("STATE_PVP", manager.currentState.name);
 
         manager.Next("STATE_LEVEL");
         manager.Back();
         Assert.Equal("STATE_LEVEL", manager.currentState.name);
-        Frames(1f);
+        Host.Frames(1f);
         manager.Back();
         Assert.Equal("STATE_PVP", manager.currentState.name);
     }
