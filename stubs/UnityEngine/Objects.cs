@@ -88,7 +88,6 @@ namespace UnityEngine
         public bool active
         {
             get { return activeSelf; }
-            set { activeSelf = value; }
         }
 
         internal bool activeInHierarchy
