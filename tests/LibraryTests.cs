@@ -15,7 +15,8 @@ using Xunit;
 public class LibraryTests : SceneTest
 {
     /// <summary>
-    /// Serves each path's bytes from 127.0.0.1 after that path's delay in milliseconds.
+    /// Serves each path's bytes from 127.0.0.1 after that path's delay in milliseconds; paths under
+    /// /chunked are sent without a length.
     /// </summary>
     private sealed class FileServer : IDisposable
     {
@@ -39,7 +40,14 @@ public class LibraryTests : SceneTest
                     {
                         var file = files[context.Request.Url.AbsolutePath];
                         await Task.Delay(file.delay);
-                        context.Response.ContentLength64 = file.bytes.Length;
+                        if (context.Request.Url.AbsolutePath.StartsWith("/chunked"))
+                        {
+                            context.Response.SendChunked = true;
+                        }
+                        else
+                        {
+                            context.Response.ContentLength64 = file.bytes.Length;
+                        }
                         await context.Response.OutputStream.WriteAsync(file.bytes);
                         context.Response.Close();
                     });
@@ -70,15 +78,25 @@ public class LibraryTests : SceneTest
     [Fact]
     public async Task SingleDownloaderKeepsOnlyAFileWhoseMd5Matches()
     {
-        using var server = new FileServer(new() { ["/a.bin"] = (data, 0) });
+        using var server = new FileServer(new() { ["/a.bin"] = (data, 0), ["/chunked.bin"] = (data, 0) });
         var good = DownloadManager.DIR + "good.bin";
         var bad = DownloadManager.DIR + "bad.bin";
+        var stopped = new SingleDownloader("stopped", server.url + "a.bin", DownloadManager.DIR + "stopped.bin", "");
         File.Delete(bad);
 
         Assert.Equal(State.Completed, (await Download(new SingleDownloader("good", server.url + "a.bin", good, Md5(data)))).CurrentState);
         Assert.Equal(data, File.ReadAllBytes(good));
         Assert.Equal(State.ErrorMd5, (await Download(new SingleDownloader("bad", server.url + "a.bin", bad, Md5(new byte[1])))).CurrentState);
         Assert.False(File.Exists(bad));
+        Assert.Equal(State.Completed, (await Download(new SingleDownloader("chunked", server.url + "chunked.bin", good, ""))).CurrentState);
+        Assert.Equal(data, File.ReadAllBytes(good));
+
+        var stop = Download(stopped);
+        stopped.Pause();
+        await Task.Delay(300);
+        stopped.Stop();
+        Assert.Equal(State.Idle, (await stop).CurrentState);
+        Assert.False(File.Exists(stopped.Dst));
     }
 
     [Fact]
@@ -101,6 +119,16 @@ public class LibraryTests : SceneTest
         await Task.Delay(300);
         Assert.Equal(1, finishes);
         Assert.Equal(data, File.ReadAllBytes(DownloadManager.DIR + "one.bin"));
+
+        group.Start(d => finishes++, null, 10);
+        group.Pause();
+        await Task.Delay(300);
+        group.Stop();
+        await Task.Delay(300);
+        var restarted = new TaskCompletionSource<bool>();
+        group.Start(d => restarted.TrySetResult(File.Exists(DownloadManager.DIR + "two.bin")), null, 10);
+        Assert.True(await restarted.Task.WaitAsync(TimeSpan.FromSeconds(20)));
+        Assert.Equal(1, finishes);
     }
 
     [Fact]
@@ -115,6 +143,9 @@ public class LibraryTests : SceneTest
         MeshFilter loaded = null;
         ResManager.LoadAsync<MeshFilter>("r://bundle.obj", m => loaded = m);
         Assert.Equal("obj", loaded.name);
+        GameObject copy = null;
+        ResManager.InstantiateAsync("r://bundle.obj", o => copy = o as GameObject);
+        Assert.Equal("obj(Clone)", copy.name);
     }
 
     private class Listener : ISceneListener

@@ -139,7 +139,7 @@ namespace Jalrinor.Net
         /// <summary>
         /// Runs once per child; onFinish for the group fires only when the last child reaches
         /// Completed, Error or ErrorMd5. Two children ending close together can each see all states
-        /// final.
+        /// final, so only the first of them marks the group Completed and fires.
         /// </summary>
         private void OnChildFinish(IDownloader downloader)
         {
@@ -152,6 +152,15 @@ namespace Jalrinor.Net
                 // ErrorMd5 counts as finished so a bad checksum does not hold the group open for
                 // ever.
                 finish &= downloaders[i].CurrentState == State.Completed || downloaders[i].CurrentState == State.Error || downloaders[i].CurrentState == State.ErrorMd5;
+            }
+
+            lock (downloaders)
+            {
+                finish &= CurrentState != State.Completed;
+                if (finish)
+                {
+                    CurrentState = State.Completed;
+                }
             }
 
             if (finish && onFinish != null)
@@ -200,7 +209,7 @@ namespace Jalrinor.Net
         }
 
         /// <summary>
-        /// Stops every child but leaves this group's own state unchanged.
+        /// Stops every child and returns the group to Idle, so it can be started again.
         /// </summary>
         public void Stop()
         {
@@ -210,6 +219,7 @@ namespace Jalrinor.Net
                 {
                     downloaders[i].Stop();
                 }
+                CurrentState = State.Idle;
             }
         }
 

@@ -36,7 +36,7 @@ namespace Jalrinor.Net
         /// Read size per loop pass; each pass reports progress once.
         /// </summary>
         private const int sBufferSize = 1024;
-        private const int sDefaultTimeout = 10000;
+        private const int sDefaultTimeout = 10;
         private const string TMP = ".tmp";
         private byte[] bytes;
         private BackgroundWorker downloadWorker;
@@ -178,9 +178,10 @@ namespace Jalrinor.Net
                     TotalSize = webResponse.ContentLength;
                     CurrentSize = 0;
                     var progress = 0;
-                    // Loops until ContentLength bytes arrive. While Paused the loop spins without
-                    // reading, and only cancellation ends it.
-                    while (CurrentSize < TotalSize)
+                    // Loops until ContentLength bytes arrive, or with no ContentLength until the
+                    // stream ends. While Paused the loop spins without reading, and only
+                    // cancellation ends it.
+                    while (TotalSize < 0 || CurrentSize < TotalSize)
                     {
                         if (worker.CancellationPending)
                         {
@@ -192,10 +193,18 @@ namespace Jalrinor.Net
                         if (CurrentState == State.Downloading)
                         {
                             var tempLength = responseStream.Read(bytes, 0, sBufferSize);
+                            if (tempLength == 0)
+                            {
+                                if (TotalSize >= 0)
+                                {
+                                    throw new IOException("Connection closed after " + CurrentSize + " of " + TotalSize + " bytes");
+                                }
+                                TotalSize = CurrentSize;
+                            }
                             fileStream.Write(bytes, 0, tempLength);
                             CurrentSize += tempLength;
 
-                            if (CurrentSize > 0)
+                            if (TotalSize > 0)
                             {
                                 // Percent as an integer: 512 of 2048 bytes gives 25.
                                 progress = (int)(CurrentSize * 100 / TotalSize);
@@ -216,9 +225,13 @@ namespace Jalrinor.Net
                     fileStream.Close();
                     responseStream.Close();
                     webResponse.Close();
-                    // The partial file is checked even after an error or cancellation, and kept
-                    // only when its checksum matches.
-                    if (!IsMatchMd5(Dst + TMP))
+                    // A partial file left by an error or cancellation is dropped; a whole one is
+                    // kept only when its checksum matches.
+                    if (e.Cancel || CurrentState == State.Error)
+                    {
+                        File.Delete(Dst + TMP);
+                    }
+                    else if (!IsMatchMd5(Dst + TMP))
                     {
                         CurrentState = State.ErrorMd5;
                         File.Delete(Dst + TMP);
@@ -239,12 +252,16 @@ namespace Jalrinor.Net
                 Error = ex.ToString();
                 CurrentState = State.Error;
                 File.Delete(Dst + TMP);
+                if (webResponse != null)
+                {
+                    webResponse.Close();
+                }
             }
         }
 
         /// <summary>
         /// Runs on the thread that started the worker. The final Dst is re-checked, so a mismatch
-        /// overrides Completed with ErrorMd5.
+        /// overrides Completed with ErrorMd5; a cancelled download keeps the state Stop gave it.
         /// </summary>
         public void OnDownloadCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -252,7 +269,7 @@ namespace Jalrinor.Net
             {
                 CurrentState = State.ErrorMd5;
             }
-            else if (CurrentState != State.Error)
+            else if (CurrentState != State.Error && !e.Cancelled)
             {
                 CurrentState = State.Completed;
             }
@@ -283,8 +300,7 @@ namespace Jalrinor.Net
         }
 
         /// <summary>
-        /// This timeout is passed on and later multiplied by 1000, so it is treated as seconds,
-        /// while the default constant is 10000.
+        /// The timeout is in seconds; it is later multiplied by 1000.
         /// </summary>
         public void Start(System.Action<IDownloader> onFinish, System.Action<IDownloader> onProgress, int timeout = sDefaultTimeout)
         {

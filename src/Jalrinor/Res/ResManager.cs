@@ -181,9 +181,9 @@ namespace Jalrinor.Res
 					if(assetBundleData != null){
 						var obj = assetBundleData.assetBundle.Load(objName);
 						if(obj != null && obj is GameObject){
-							// Only GameObjects are passed on, as their T component, so T must be a
-							// component type; otherwise onLoaded gets null.
-							onLoaded((obj as GameObject).GetComponent(typeof(T))as T);
+							// Only GameObjects are passed on: as themselves when T is GameObject or
+							// Object, else as their T component, which is null when missing.
+							onLoaded(obj is T ? obj as T : (obj as GameObject).GetComponent(typeof(T))as T);
 						}
 					}
 				});
