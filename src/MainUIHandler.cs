@@ -47,34 +47,20 @@ public class MainUIHandler : ShooterUIHandler {
         GameObjectPool.Instance.FindComponent<PvpRewardedAdapter>("PvpRewardedAdapter").Items = response.Rewards.RewardList.ToList();
         GameObjectPool.Instance.FindComponent<PvpRewardedAdapter>("PvpRewardedAdapter").Reset();
         // The rank is shown one-based, so a RewardRank of 0 appears as "#1".
-        object[] objArray4 = { (new TipsDialog.Message(string.Empty, "Weekly Prize Winner\n[00ff00]Rank:  #" + (response.RewardRank + 1L) + "[-]", string.Empty, "COLLECT", () => {
+        ShooterUIManager.Instance.Next("STATE_PVP_REWARDED", new TipsDialog.Message(string.Empty, "Weekly Prize Winner\n[00ff00]Rank:  #" + (response.RewardRank + 1L) + "[-]", string.Empty, "COLLECT", () => {
             // On COLLECT, each reward is added locally, then the server is told through Rewarded()
             // and the PvP screen follows once it answers.
             for(int index = 0; index < response.Rewards.RewardList.Count; ++index) {
-                ShooterResponse.Types.Reward obj2 = response.Rewards.RewardList[index];
-                if(obj2.ItemId != null) {
-                    bool obj3 = false;
-                    string itemId = obj2.ItemId;
-                    if(itemId != null && itemId == "medal")
-                        obj3 = true;
-                        // This line runs every time no matter how it is indented, because the if
-                        // above has no braces.
-                        itemId = obj2.ItemId;
-                    if(itemId != null && itemId == "score")
-                        obj3 = true;
-                    // Rewards with the ids "medal" and "score" are not added to local items here.
-                    // A reward with a null ItemId still reaches UpdateItemInfo.
-                    if(obj3)
-                        continue;
-                }
-                ShooterData.Instance.UpdateItemInfo("Reward", obj2.ItemId, obj2.ItemCount, true, false);
+                ShooterResponse.Types.Reward reward = response.Rewards.RewardList[index];
+                // Rewards with the ids "medal" and "score" are not added to local items here.
+                // A reward with a null ItemId still reaches UpdateItemInfo.
+                if(reward.ItemId == "medal" || reward.ItemId == "score")
+                    continue;
+                ShooterData.Instance.UpdateItemInfo("Reward", reward.ItemId, reward.ItemCount, true, false);
             }
-            ShooterUIManager.Instance.Next("STATE_NET", new object[] {
-                    ShooterClientPool.Instance.Rewarded(),
-                    new Action<ShooterResponse>(response1 => ShooterUIManager.Instance.Next("STATE_PVP"))
-                                                            });
-        }, null, false)) };
-        ShooterUIManager.Instance.Next("STATE_PVP_REWARDED", objArray4);
+            ShooterUIManager.Instance.Next("STATE_NET", ShooterClientPool.Instance.Rewarded(),
+                    new Action<ShooterResponse>(_ => ShooterUIManager.Instance.Next("STATE_PVP")));
+        }, null, false));
     }
 
     void OnDestroy() {
@@ -82,8 +68,8 @@ public class MainUIHandler : ShooterUIHandler {
     }
 
     /// <summary>
-    /// Always returns false, because ret is never set to true. Any exception from a branch is
-    /// logged and swallowed, so one bad tap does not break the menu.
+    /// Always returns false. Any exception from a branch is logged and swallowed, so one bad tap
+    /// does not break the menu.
     /// </summary>
     public override bool OnHandleAction(UIAction uiAction, string actionValue, UIEvent uiEvent) {
         if(!canClick)
@@ -93,7 +79,6 @@ public class MainUIHandler : ShooterUIHandler {
         if(Time.realtimeSinceStartup - lastAction < 0.5f)
             return false;
         lastAction = Time.realtimeSinceStartup;
-        bool ret = false;
         try {
             switch(uiEvent.gameObject.name) {
                 case "mainmenu_01_mission01":
@@ -175,7 +160,7 @@ public class MainUIHandler : ShooterUIHandler {
                 // Renaming costs 500 of "item01". The confirm callback checks the balance when the
                 // dialog is confirmed, not when it opens.
                 case "pvp_rename":
-                    object[] objArray1 = { (new TipsDialog.Message(string.Empty, string.Empty, string.Empty, string.Empty, () => {
+                    ChangeState("STATE_NAME_COST", new TipsDialog.Message(string.Empty, string.Empty, string.Empty, string.Empty, () => {
                         UILabel nameText = GameObjectPool.Instance.FindComponent<UILabel>("pvp_name_txt104");
                         if(ShooterData.Instance.GetItemInfo("item01").count >= 500) {
                             // A null label skips both length checks and then fails at
@@ -199,11 +184,7 @@ public class MainUIHandler : ShooterUIHandler {
                                     Action<ShooterResponse> action = response => {
                                         ChangeState("STATE_PVP");
                                     };
-                                    object[] objArray = {
-                        ShooterClientPool.Instance.AddOrUpdateUser(nameText.text),
-                        action
-                    };
-                                    ChangeState("STATE_NET", objArray);
+                                    ChangeState("STATE_NET", ShooterClientPool.Instance.AddOrUpdateUser(nameText.text), action);
                                     FlurryLogger.Instance.Change_name();
                                 }
                             }
@@ -214,8 +195,7 @@ public class MainUIHandler : ShooterUIHandler {
                             res.price = "item01";
                             EventManager.Instance.Post(new ShooterData.ItemInfoEvent(res, ShooterData.ItemInfoEvent.Type.NotEnough));
                         }
-                    }, () => BackState(), true)) };
-                    ChangeState("STATE_NAME_COST", objArray1);
+                    }, () => BackState(), true));
                     break;
                 case "pvp_pvpshopButton":
                     ChangeState("STATE_PVP_SHOP");
@@ -264,13 +244,11 @@ public class MainUIHandler : ShooterUIHandler {
                 case "ready_01_gunneed03":
                     // Assumes this event is an NGUIClick; any other type throws an
                     // InvalidCastException, which the catch logs.
-                    object[] objArray2 = { ((NGUIClick)uiEvent).obj };
-                    ChangeState("STATE_WEAPON", objArray2);
+                    ChangeState("STATE_WEAPON", ((NGUIClick)uiEvent).obj);
                     break;
                 case "mainmenu_01_special_01":
                 case "mainmenu_01_special_txt01":
-                    object[] objArray5 = { ShooterData.Instance.GetSpecialSaleWeapon() };
-                    ChangeState("STATE_SPECIALSALE", objArray5);
+                    ChangeState("STATE_SPECIALSALE", ShooterData.Instance.GetSpecialSaleWeapon());
                     break;
                 case "ready_01_start01":
                     PlayingSceneParam param = ShooterSceneParam.GetSceneParam<PlayingSceneParam>("ShooterPlaying");
@@ -332,27 +310,28 @@ public class MainUIHandler : ShooterUIHandler {
                         go.UpdateInfo();
                         break;
                     }
-                case "weapon_01_btn10":
-                    WeaponGoList weaponGoList = GameObjectPool.Instance.FindComponent<WeaponGoList>("_UI");
-                    WeaponInfo current1 = weaponGoList.GetCurrent();
-                    // Upgrades only the part picked by the last panel tap. An empty currentPart
-                    // comes from the default view.
-                    WeaponAssembler.Instance.UpdateWeapon(current1, weaponGoList.currentPart);
-                    weaponGoList.UpdateInfo();
-                    break;
-                case "weapon_01_btn10option":
-                    WeaponGoList weaponGoList2 = GameObjectPool.Instance.FindComponent<WeaponGoList>("_UI");
-                    WeaponInfo current2 = weaponGoList2.GetCurrent();
-                    WeaponAssembler.Instance.UpdateWeaponOption(current2, weaponGoList2.currentPart);
-                    weaponGoList2.UpdateInfo();
-                    break;
-                case "weapon_01_btn11":
-                    WeaponAssembler.Instance.DeliveryNow();
-                    WeaponGoList weaponGoList3 = GameObjectPool.Instance.FindComponent<WeaponGoList>("_UI");
-                    // Reset is called with the current weapon so the list stays on it after
-                    // delivery.
-                    weaponGoList3.Reset(weaponGoList3.GetCurrent());
-                    break;
+                case "weapon_01_btn10": {
+                        WeaponGoList weaponGoList = GameObjectPool.Instance.FindComponent<WeaponGoList>("_UI");
+                        // Upgrades only the part picked by the last panel tap. An empty currentPart
+                        // comes from the default view.
+                        WeaponAssembler.Instance.UpdateWeapon(weaponGoList.GetCurrent(), weaponGoList.currentPart);
+                        weaponGoList.UpdateInfo();
+                        break;
+                    }
+                case "weapon_01_btn10option": {
+                        WeaponGoList weaponGoList = GameObjectPool.Instance.FindComponent<WeaponGoList>("_UI");
+                        WeaponAssembler.Instance.UpdateWeaponOption(weaponGoList.GetCurrent(), weaponGoList.currentPart);
+                        weaponGoList.UpdateInfo();
+                        break;
+                    }
+                case "weapon_01_btn11": {
+                        WeaponAssembler.Instance.DeliveryNow();
+                        WeaponGoList weaponGoList = GameObjectPool.Instance.FindComponent<WeaponGoList>("_UI");
+                        // Reset is called with the current weapon so the list stays on it after
+                        // delivery.
+                        weaponGoList.Reset(weaponGoList.GetCurrent());
+                        break;
+                    }
                 case "energy_01_btn11":
                 case "energy_01_btn12":
                     break;
@@ -427,7 +406,7 @@ public class MainUIHandler : ShooterUIHandler {
         catch(Exception ex) {
             Dev.Log.E(ex);
         }
-        return ret;
+        return false;
     }
 
     /// <summary>
