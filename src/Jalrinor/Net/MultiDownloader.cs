@@ -93,7 +93,6 @@ namespace Jalrinor.Net
             Id = ids;
             // Only the full ids string is used; each child id is that string followed by its
             // index, so "a,b" gives "a,b0" and "a,b1".
-            var idList = ids.Split(',');
             var srcList = srcs.Split(',');
             var dstList = dsts.Split(',');
             var md5sList = md5s.Split(',');

@@ -96,13 +96,13 @@ namespace Jalrinor.Net
             {
                 FileStream file = new FileStream(path, FileMode.Open);
                 MD5 md5 = new MD5CryptoServiceProvider();
-                byte[] retVal = md5.ComputeHash(file);
+                byte[] hash = md5.ComputeHash(file);
                 file.Close();
 
                 StringBuilder sb = new StringBuilder();
-                for (int i = 0; i < retVal.Length; i++)
+                for (int i = 0; i < hash.Length; i++)
                 {
-                    sb.Append(retVal[i].ToString("x2"));
+                    sb.Append(hash[i].ToString("x2"));
                 }
                 return sb.ToString();
             }
@@ -172,7 +172,7 @@ namespace Jalrinor.Net
                 webResponse = webRequest.GetResponse();
 
                 Stream responseStream = webResponse.GetResponseStream();
-                FileStream fileStream = new FileStream(Dst + TMP, System.IO.FileMode.Create);
+                FileStream fileStream = new FileStream(Dst + TMP, FileMode.Create);
                 try
                 {
                     TotalSize = webResponse.ContentLength;
