@@ -7,7 +7,7 @@ namespace Jalrinor.Res
     public class ResManager
     {
 
-        public const String PREFIX_LOCAL = "l://";
+        public const string PREFIX_LOCAL = "l://";
         public const string PREFIX_REMOTE = "r://";
         
         public ResManager() { }
@@ -170,9 +170,9 @@ namespace Jalrinor.Res
             public string assetBundleName,objName;
             public RemoteObjectLoader(string path) : base(path)
             {
-				var temp = path.Replace (PREFIX_REMOTE, string.Empty).Split ('.');
-				this.assetBundleName = temp [0];
-				this.objName = temp [1];
+				var names = path.Replace (PREFIX_REMOTE, string.Empty).Split ('.');
+				this.assetBundleName = names [0];
+				this.objName = names [1];
             }
 
             public override void Load<T>(Action<T> onLoaded)

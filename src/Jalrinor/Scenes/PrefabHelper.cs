@@ -81,16 +81,16 @@ namespace Jalrinor.Scenes
             // A merger object is created even when no MeshFilters are found.
             var meshMerger = new GameObject("Mesh Merger").AddComponent<MeshMerger>();
 
-            var meshFitlers = new List<MeshFilter>();
+            var meshFilters = new List<MeshFilter>();
             foreach (var gameObject in objectsToMerge)
             {
                 var objMeshFilters = gameObject.GetComponentsInChildren<MeshFilter>();
-                meshFitlers.AddRange(objMeshFilters);
+                meshFilters.AddRange(objMeshFilters);
             }
 
-            if (meshFitlers.Count > 0)
+            if (meshFilters.Count > 0)
             {
-                meshMerger.meshFilters = meshFitlers;
+                meshMerger.meshFilters = meshFilters;
                 meshMerger.Merge();
             }
         }
@@ -100,13 +100,13 @@ namespace Jalrinor.Scenes
             Dev.Log.D("MergeObject");
             var meshMerger = new GameObject("Mesh Merger").AddComponent<MeshMerger>();
 
-            var meshFitlers = new List<MeshFilter>();
+            var meshFilters = new List<MeshFilter>();
             var objMeshFilters = objectToMerge.GetComponentsInChildren<MeshFilter>();
-            meshFitlers.AddRange(objMeshFilters);
+            meshFilters.AddRange(objMeshFilters);
 
-            if (meshFitlers.Count > 0)
+            if (meshFilters.Count > 0)
             {
-                meshMerger.meshFilters = meshFitlers;
+                meshMerger.meshFilters = meshFilters;
                 meshMerger.Merge();
             }
         }
